@@ -1,0 +1,143 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+using System.Text.RegularExpressions;
+using RestSharp;
+using Newtonsoft.Json;
+using Sage50c.API;
+using S50cData22;
+using ADODB;
+using Renci.SshNet;
+using Renci.SshNet.Common;
+
+namespace SylaRex
+{
+  partial class SystemHandler : IDisposable
+  {
+    private bool ExportSalesReport(int exportDay, int exportMonth, int exportYear)
+    {
+      // Throws ArgumentOutOfRangeException for an impossible date such as 31/2, before anything is
+      // queried or written.
+      DateTime exportDate = new DateTime(int.Parse(exportYear.ToString()), int.Parse(exportMonth.ToString()), int.Parse(exportDay.ToString()));
+
+      S50cData22.DataProvider dp = Sage50c.API.APIEngine.DataManager.MainProvider;
+      int version1Struct = 0;
+      int version1Options = -1;
+      string version1Querysource = "SELECT DBVersion from ConfDBVersion";
+      dynamic version1 = dp.Execute(version1Querysource, ref version1Struct, ref version1Options);
+
+      // Documents with sign '-' subtract quantity and amount, so returns net against sales; an
+      // item sold 3 and returned 1 exports Quantity 2. The customer ID is embedded with quotes
+      // doubled, and the day window is 00:00:00 to 23:59:59 of exportDate.
+      string querysource = "SELECT COUNT(SaleTransactionDetails.ItemID) as TicketCounter, SaleTransactionDetails.ItemID as ItemID, Item.BarCode as BarCode, CAST(SaleTransactionDetails.Description AS NVARCHAR(256)) as Description, SUM(IIF(Documents.SignSalesReport = '+', SaleTransactionDetails.Quantity, SaleTransactionDetails.Quantity * -1)) as Quantity, SUM(IIF(Documents.SignSalesReport = '+', SaleTransactionDetails.TotalTaxIncludedAmount, SaleTransactionDetails.TotalTaxIncludedAmount * -1)) as TotalTaxIncludedAmount, SaleTransactionDetails.UnitOfSaleID as UnitOfSaleID, '" + Convert.ToString(MyApp.CustomerID).Replace("'", "''") + "' as PointOfSaleID, Item.PhysicalQty as StockQty, CURRENT_TIMESTAMP as StockDate, CAST(Family.FullPath AS NVARCHAR(256)) as FamilyPath FROM SaleTransactionDetails LEFT JOIN Item ON SaleTransactionDetails.ItemID = Item.ItemID LEFT JOIN Documents on Documents.TransDocumentID = SaleTransactionDetails.TransDocument LEFT JOIN Family on Family.FamilyID = Item.FamilyID WHERE Documents.UpdateSalesReport = 1 AND SaleTransactionDetails.ItemType = 0 AND SaleTransactionDetails.CreateDate >= '" + exportDate.ToString("yyyy-MM-dd") + " 00:00:00' AND SaleTransactionDetails.CreateDate <= '" + exportDate.ToString("yyyy-MM-dd") + " 23:59:59' GROUP BY SaleTransactionDetails.ItemID, Item.BarCode, CAST(SaleTransactionDetails.Description AS NVARCHAR(256)), SaleTransactionDetails.UnitOfSaleID, Item.PhysicalQty, CAST(Family.FullPath AS NVARCHAR(256)) ORDER BY SaleTransactionDetails.ItemID ASC";
+
+      dynamic resultado = null;
+      try
+      {
+        int struct2 = 0;
+        int options2 = -1;
+        resultado = dp.Execute(querysource, ref struct2, ref options2);
+      }
+      catch (Exception ex)
+      {
+        // A failed query stops here, before the folder or any file is touched.
+        MyApp.WriteEventToLog("Ocorreu um erro na obtenção da informação referente a " + exportDay.ToString() + "/" + exportMonth.ToString() + "/" + exportYear.ToString() + ": " + ex.Message);
+        return false;
+      }
+
+      // Criar diretoria caso não exista
+      string statisticsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\BrareTorStatistics\\";
+      if (!Directory.Exists(statisticsPath))
+      {
+        try
+        {
+          Directory.CreateDirectory(statisticsPath);
+        }
+        catch (Exception ex)
+        {
+          MyApp.WriteEventToLog("Não foi possível criar a pasta " + statisticsPath + ": " + ex.Message);
+          MessageBox.Show("Não foi possível criar a pasta " + statisticsPath + ": " + ex.Message, "SylaRex");
+          return false;
+        }
+      }
+
+      // Name is fiscal number, customer ID and the date without zero padding, e.g. 5 March 2024
+      // gives ..._sales_2024_3_5.csv. The same day always maps to the same name.
+      string exportedName = Sage50c.API.APIEngine.SystemSettings.License.Company.FiscalNumber.ToString() + "_" + MyApp.CustomerID + "_sales_" + exportYear.ToString() + "_" + exportMonth.ToString() + "_" + exportDay.ToString() + ".csv";
+
+      // Criar ficheiro
+      System.IO.StreamWriter ficheiroTexto = null;
+      try
+      {
+        // Passing false overwrites any earlier export of the same day instead of appending to it.
+        ficheiroTexto = new StreamWriter(statisticsPath + exportedName, false);
+      }
+      catch (Exception ex)
+      {
+        MyApp.WriteEventToLog("Não foi possível criar o ficheiro local " + statisticsPath + exportedName + ": " + ex.Message);
+        MessageBox.Show("Não foi possível criar o ficheiro local " + statisticsPath + exportedName + ": " + ex.Message, "SylaRex");
+        return false;
+      }
+
+      // Cabeçalho
+      ficheiroTexto.WriteLine("ExportYear;ExportMonth;ExportDay;CustomerID;TicketCounter;ItemID;BarCode;Description;Quantity;TotalTaxIncludedAmount;UnitOfSaleID;Family;StockQty;StockDate");
+
+      // Dados
+      string itemDescription = "";
+      string itemBarCode = "";
+      string itemQuantity = "";
+      string itemItemFamily = "";
+      // An empty result still leaves a file with only the header, which is then uploaded.
+      while (!resultado.EOF)
+      {
+        // Line breaks inside a value would split one record over several lines, so each run of
+        // CR/LF becomes one space.
+        itemDescription = resultado.Fields["Description"].Value.ToString();
+        itemDescription = Regex.Replace(itemDescription, @"[\r\n]+", " "); //Remoção de quebras de linha
+        itemBarCode = resultado.Fields["BarCode"].Value.ToString();
+        itemBarCode = Regex.Replace(itemBarCode, @"[\r\n]+", " "); //Remoção de quebras de linha
+        // Despite its name, this holds the ItemID column, which goes out in the ItemID field of
+        // each line.
+        itemQuantity = resultado.Fields["ItemID"].Value.ToString();
+        itemItemFamily = resultado.Fields["FamilyPath"].Value.ToString();
+        itemItemFamily = Regex.Replace(itemItemFamily, @"[\r\n]+", " "); //Remoção de quebras de linha
+        // Fields are joined with ';' and no quoting, so description and ItemID have ';' swapped
+        // for ','; barcode and family path keep theirs and would shift later columns. StockDate is
+        // reparsed and rewritten as yyyy-MM-dd HH:mm:ss.
+        ficheiroTexto.WriteLine(exportYear.ToString() + ";" + exportMonth.ToString() + ";" + exportDay.ToString() + ";" + MyApp.CustomerID + ";" + resultado.Fields["TicketCounter"].Value.ToString() + ";" + itemQuantity.Replace(";",",") + ";" + itemBarCode + ";" + itemDescription.Replace(";", ",") + ";" + resultado.Fields["Quantity"].Value.ToString() + ";" + resultado.Fields["TotalTaxIncludedAmount"].Value.ToString() + ";" + resultado.Fields["UnitOfSaleID"].Value.ToString() + ";" + itemItemFamily + ";" + resultado.Fields["StockQty"].Value.ToString() + ";" + DateTime.Parse(resultado.Fields["StockDate"].Value.ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
+        resultado.MoveNext();
+      }
+      // The writer must be closed before the upload opens the file again, or buffered lines would
+      // be missing.
+      ficheiroTexto.Close();
+
+      MyApp.WriteEventToLog("Ficheiro " + statisticsPath + exportedName + " exportado com sucesso.");
+
+      // Enviar o ficheiro para o servidor
+      using (var client = new SftpClient(MyApp.StatisticsServer, MyApp.StatisticsSFTPPort, MyApp.StatisticsSFTPUser, MyApp.StatisticsSFTPPass))
+      {
+        try
+        {
+          client.Connect();
+          client.ChangeDirectory(MyApp.StatisticsPath);
+          // Reads the local copy just written; the uploaded file keeps the same name in the server
+          // folder.
+          using (var fileStream = new FileStream(statisticsPath + exportedName, FileMode.Open))
+          {
+            client.BufferSize = 4 * 1024;
+            client.UploadFile(fileStream, exportedName);
+          }
+          client.Disconnect();
+        }
+        catch (Exception ex)
+        {
+          MyApp.WriteEventToLog("ERRO: Não foi possível enviar o ficheiro para o servidor SFTP: " + ex.Message + ".");
+          // The local file stays in place when the upload fails, and the method reports failure.
+          return false;
+        }
+      }
+
+      return true;
+    }
+  }
+}

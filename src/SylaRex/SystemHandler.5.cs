@@ -1,0 +1,157 @@
+using System;
+using System.Windows.Forms;
+using S50cData22;
+using S50cBE22;
+using S50cBL22;
+using S50cSys22;
+using Sage50c.API;
+using S50cCommon;
+using ADODB;
+using Newtonsoft.Json.Linq;
+using Renci.SshNet;
+using System.Linq;
+
+namespace SylaRex
+{
+    internal partial class SystemHandler : IDisposable
+    {
+        private S50cBL22.ExtenderSystemEvents myEvents = null;
+
+        public SystemHandler()
+        {
+        }
+
+        /// <summary>
+        /// Exports log rows recorded since MyApp.LastSendLog to a CSV, uploads it over SFTP and
+        /// then stamps the send time. Returns false on the first failing step, and the stamp is
+        /// written only after a successful upload.
+        /// </summary>
+        private bool ExportLog()
+        {
+            var dataManager = APIEngine.DataManager.MainProvider;
+
+            var recordset = dataManager.Execute("SELECT DBVersion from ConfDBVersion");
+
+            // The '>=' on LastSendLog keeps rows whose timestamp equals the previous send, so
+            // those rows can appear in two consecutive files. Single quotes are doubled so the
+            // value cannot end the SQL literal.
+            string sql = 
+                "SELECT timestamp, appName, userName, event " +
+                "FROM UX_BrareTorLog " +
+                "WHERE timestamp >= '" + ("" + MyApp.LastSendLog).Replace("'", "''") +
+                "' ORDER BY timestamp DESC";
+
+            // On failure the method stops before creating any folder or file.
+            try
+            {
+                recordset = dataManager.Execute(sql);
+            }
+            catch (Exception err)
+            {
+                MyApp.WriteEventToLog("Ocorreu um erro na obtenção do log: " + err.Message);
+                return false;
+            }
+
+            // Exportar (escrever) log para ficheiro csv:
+            string statsFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\BrareTorStatistics\\";
+            if (!System.IO.Directory.Exists(statsFolder))
+            {
+                try
+                { 
+                    System.IO.Directory.CreateDirectory(statsFolder);
+                }
+                catch (Exception err)
+                {
+                    MyApp.WriteEventToLog("Não foi possível criar a pasta " + statsFolder + ": " + err.Message);
+                    MessageBox.Show("Não foi possível criar a pasta " + statsFolder + ": " + err.Message, "SylaRex");
+                    return false;
+                }
+            }
+
+            // The file name carries the fiscal number, the customer ID and the time to the second,
+            // e.g. ..._log_20240131235959.csv. Two exports within the same second would produce
+            // the same name and overwrite each other.
+            string filename = APIEngine.SystemSettings.License.Company.FiscalNumber + "_" + MyApp.CustomerID + "_log_" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".csv";
+
+            System.IO.StreamWriter swTextFile = null;
+
+            try
+            {
+                // The false argument overwrites any existing file of the same name.
+                swTextFile = new System.IO.StreamWriter(statsFolder + filename, false);
+            }
+            catch (Exception err)
+            {
+                MyApp.WriteEventToLog("Não foi possível criar o ficheiro local " + statsFolder + filename + ": " + err.Message);
+                MessageBox.Show("Não foi possível criar o ficheiro local " + statsFolder + filename + ": " + err.Message, "SylaRex");
+                return false;
+            }
+
+            swTextFile.WriteLine("timestamp;appName;userName;event");
+
+            string t = "";
+            string s = "";
+            string u = "";
+            string e = "";
+
+            // The query orders rows newest first, so the CSV follows that order.
+            while (!recordset.EOF)
+            {
+                t = recordset.Fields["timestamp"].Value.ToString();
+                s = recordset.Fields["appName"].Value.ToString();
+                u = recordset.Fields["userName"].Value.ToString();
+                e = recordset.Fields["event"].Value.ToString();
+
+                // Quebras de linha são substituídas por espaços, pois no ficheiro do MSTR são separadores de conjuntos de campos 
+                e = System.Text.RegularExpressions.Regex.Replace(e, @"[\r\n]+", " ");
+                
+                swTextFile.WriteLine(t + ";" + s + ";" + u + ";" + e.Replace(";", ","));  // Convertem-se quaisquer ";" do evento para "," por forma a não haver duplicação de separadores no resultado do ficheiro
+                recordset.MoveNext();
+            }
+
+            // The writer must be closed before the upload reopens the same path. Otherwise
+            // unflushed rows would be missing from the file that is sent.
+            swTextFile.Close();
+
+            // Enviar log por SFTP
+            using (var sftp = new SftpClient(MyApp.StatisticsServer, MyApp.StatisticsSFTPPort, MyApp.StatisticsSFTPUser, MyApp.StatisticsSFTPPass))
+            {
+                try
+                {
+                    sftp.Connect();
+                    sftp.ChangeDirectory(MyApp.StatisticsPath);
+                    using (var localFile = new System.IO.FileStream(statsFolder + filename, System.IO.FileMode.Open))
+                    {
+                        sftp.BufferSize = 4 * 1024;
+                        // The remote file keeps the local name, so a later send never overwrites
+                        // an earlier one.
+                        sftp.UploadFile(localFile, filename);
+                    }
+                    sftp.Disconnect();
+                }
+                catch (Exception err)
+                {
+                    MyApp.WriteEventToLog("ERRO: Não foi possível enviar o ficheiro de log para o servidor SFTP: " + err.Message + ".");
+                    return false;
+                }
+            }
+
+            // The database clock sets the new LastSendLog, so the next export starts from the
+            // server's time rather than this machine's.
+            sql = "UPDATE dbo.UX_BrareTorConf SET LastSendLog = CURRENT_TIMESTAMP WHERE confID = 1;";
+            try
+            {
+                recordset = dataManager.Execute(sql);
+            }
+            catch (Exception err)
+            {
+                MessageBox.Show(err.Message, MyApp.assemblyName);
+                return false;
+            }
+
+            MyApp.WriteEventToLog("Ficheiro " + statsFolder + filename + " exportado com sucesso.");
+
+            return true;
+        }
+    }
+}
