@@ -1,9 +1,7 @@
 using ADODB;
-using SylaRexProxy;
 using Newtonsoft.Json;
 using RestSharp;
 using Sage50c.API;
-using Sage50c.API.Interfaces;
 using S50cData22;
 using System;
 using System.IO;

@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
 using S50cData22;
-using S50cBE22;
 using S50cBL22;
 using S50cSys22;
 using Sage50c.API;
-using S50cCommon;
 using ADODB;
 using Newtonsoft.Json.Linq;
 using Renci.SshNet;
@@ -19,6 +17,18 @@ namespace SylaRex
 
         public SystemHandler()
         {
+        }
+
+        /// <summary>
+        /// Called when the host disposes the add-on: stops listening to the host's events.
+        /// </summary>
+        public void Dispose()
+        {
+            if (myEvents != null)
+            {
+                myEvents.OnDispose -= Dispose;
+                myEvents = null;
+            }
         }
 
         /// <summary>

@@ -4,9 +4,7 @@ namespace SylaRex
     using System.Linq;
     using Sage50c.API;
     using S50cData22;
-    using Stimulsoft.Report;
     using ADODB;
-    using BIXEngine;
     using System.Windows.Forms;
     using System.Reflection;
 
