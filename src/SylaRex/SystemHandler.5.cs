@@ -20,6 +20,48 @@ namespace SylaRex
         }
 
         /// <summary>
+        /// Keeps the host's events, so that the host's dispose reaches Dispose, and runs the
+        /// start-up sequence: settings, update check, the pending days' exports, stock and log,
+        /// then saves the settings and deletes old CSV files.
+        /// </summary>
+        public void SetExtenderSystemEventHandler(S50cBL22.ExtenderSystemEvents EventHandler)
+        {
+            myEvents = EventHandler;
+            myEvents.OnDispose += Dispose;
+
+            GetConfFromDB();
+            MyApp.CheckForUpdates();
+            MyApp.LastSendTry = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+
+            // Every day after the last one sent, through yesterday, oldest first. The period
+            // advances only past what was sent, so the next start retries the day that failed.
+            bool success = true;
+            DateTime day = new DateTime(int.Parse(MyApp.LastSentYear), int.Parse(MyApp.LastSentMonth), int.Parse(MyApp.LastSentDay)).AddDays(1);
+            for (; success && day < DateTime.Today; day = day.AddDays(1))
+            {
+                success = ExportSalesReport(day.Day, day.Month, day.Year) && (day.AddDays(1).Day != 1 || ExportMonthlySalesReport(day.Month, day.Year));
+                if (success)
+                {
+                    MyApp.LastSentYear = day.ToString("yyyy");
+                    MyApp.LastSentMonth = day.ToString("MM");
+                    MyApp.LastSentDay = day.ToString("dd");
+                }
+            }
+            success = ExportStockReport() && success;
+            success = ExportLog() && success;
+            if (success)
+            {
+                MyApp.LastSendSuccess = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            SaveConfToDB();
+
+            // Same retention as the log events.
+            string documents = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            MyApp.DeleteOldFiles(documents + "\\BrareTorStatistics\\", 90);
+            MyApp.DeleteOldFiles(documents + "\\MidSidStatistics\\", 90);
+        }
+
+        /// <summary>
         /// Called when the host disposes the add-on: stops listening to the host's events.
         /// </summary>
         public void Dispose()
