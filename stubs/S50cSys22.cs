@@ -1,6 +1,6 @@
 // Stands in for the host's system library: its global settings, the company's licence data, and the
-// types its declarations name. The host's search window is not stood in.
-using System;
+// types its declarations name. The host's search window is stood in by one that opens no window and
+// selects nothing.
 using Sage50c.API;
 
 namespace S50cSys22;
@@ -15,11 +15,30 @@ public class GlobalSettings : _GlobalSettings
 
     public QuickSearch CreateQuickSearch(QuickSearchViews QuickSearchID, bool CacheIt)
     {
-        throw new NotSupportedException("The host's search window is not stood in.");
+        return new SearchWindow();
     }
 
     private sealed class Localizer : S50cLocalize22._ILocalizer
     {
+    }
+
+    /// <summary>
+    /// Stands in for the host's search window: it opens no window, so nothing is ever selected.
+    /// </summary>
+    private sealed class SearchWindow : QuickSearch
+    {
+        private S50cUtil22.clsCollection parameters;
+
+        public bool SelectValue(object OwnerForm) => false;
+
+        public double ValueSelectedDouble() => 0;
+
+        public string ValueSelectedString() => "";
+
+        public S50cUtil22.clsCollection Parameters
+        {
+            set { parameters = value; }
+        }
     }
 }
 
