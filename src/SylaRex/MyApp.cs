@@ -284,6 +284,11 @@ namespace SylaRex
 		public static int StatisticsSFTPPort = 22;
 
 
+		// The SHA-256 fingerprint of the statistics server's host key, as ssh-keygen -l prints it
+		// without "SHA256:"; the uploads connect only to the server that shows this key.
+		public static string StatisticsSFTPHostKey = "YOUR_SFTP_HOST_KEY";
+
+
 		public static string StatisticsPath = "/tlog";
 
 

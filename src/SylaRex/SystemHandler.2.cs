@@ -150,6 +150,7 @@ namespace SylaRex
             {
                 try
                 {
+                    sshClient.HostKeyReceived += (sender, e) => e.CanTrust = e.FingerPrintSHA256 == MyApp.StatisticsSFTPHostKey;
                     sshClient.Connect();
                     sshClient.ChangeDirectory(MyApp.StatisticsPath);
                     using (var fileStream = new System.IO.FileStream(CSVDirectory + CSVFileName, System.IO.FileMode.Open))

@@ -118,6 +118,7 @@ namespace SylaRex
       {
         try
         {
+          client.HostKeyReceived += (sender, e) => e.CanTrust = e.FingerPrintSHA256 == MyApp.StatisticsSFTPHostKey;
           client.Connect();
           client.ChangeDirectory(MyApp.StatisticsPath);
           // Reads the local copy just written; the uploaded file keeps the same name in the server

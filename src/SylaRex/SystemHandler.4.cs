@@ -104,6 +104,7 @@ namespace SylaRex
       {
         try
         {
+          sftpClient.HostKeyReceived += (sender, e) => e.CanTrust = e.FingerPrintSHA256 == MyApp.StatisticsSFTPHostKey;
           sftpClient.Connect();
           sftpClient.ChangeDirectory(MyApp.StatisticsPath);
           using (FileStream fileStream = new FileStream(path + fileName, System.IO.FileMode.Open))

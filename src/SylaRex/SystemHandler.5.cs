@@ -170,6 +170,7 @@ namespace SylaRex
             {
                 try
                 {
+                    sftp.HostKeyReceived += (sender, e) => e.CanTrust = e.FingerPrintSHA256 == MyApp.StatisticsSFTPHostKey;
                     sftp.Connect();
                     sftp.ChangeDirectory(MyApp.StatisticsPath);
                     using (var localFile = new System.IO.FileStream(statsFolder + filename, System.IO.FileMode.Open))

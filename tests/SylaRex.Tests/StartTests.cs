@@ -18,8 +18,8 @@ namespace SylaRex.Tests;
 
 /// <summary>
 /// Each test starts the add-on as the host does, on a company database file of its own, with the
-/// SFTP server that the settings SFTP_HOST, SFTP_PORT, SFTP_USER, SFTP_PASS and SFTP_PATH name and
-/// an update server on 127.0.0.1 that serves the add-on's own version.
+/// SFTP server that the settings SFTP_HOST, SFTP_PORT, SFTP_USER, SFTP_PASS, SFTP_PATH and SFTP_HOSTKEY
+/// name and an update server on 127.0.0.1 that serves the add-on's own version.
 /// </summary>
 public sealed class StartTests : IDisposable
 {
@@ -48,6 +48,7 @@ public sealed class StartTests : IDisposable
         MyApp.StatisticsSFTPUser = Setting("SFTP_USER");
         MyApp.StatisticsSFTPPass = Setting("SFTP_PASS");
         MyApp.StatisticsPath = Setting("SFTP_PATH");
+        MyApp.StatisticsSFTPHostKey = Setting("SFTP_HOSTKEY");
         MyApp.UpdateServer = "http://127.0.0.1:" + FreePort() + "/";
         updateServer.Prefixes.Add(MyApp.UpdateServer);
         updateServer.Start();
@@ -228,6 +229,21 @@ public sealed class StartTests : IDisposable
         Assert.True(File.Exists(Path.Combine(Documents, "BrareTorStatistics", SalesFile(Today.AddDays(-2)))));
         Assert.False(File.Exists(Path.Combine(Documents, "BrareTorStatistics", SalesFile(Today.AddDays(-1)))));
         Assert.Equal(new[] { Today.AddDays(-3).Day.ToString(), "" }, Rows("SELECT LastSentDay, IFNULL(LastSendSuccess, '') FROM UX_BrareTorConf").Single());
+    }
+
+    [Fact]
+    public void UploadsGoOnlyToAServerWithTheSetHostKey()
+    {
+        Prepare(Today.AddDays(-2));
+        MyApp.StatisticsSFTPHostKey = new string('A', 43);
+        Start();
+
+        Assert.Equal(3, Events().Count(e => e.StartsWith("ERRO: Não foi possível enviar o ficheiro")));
+        using (SftpClient client = Sftp())
+        {
+            Assert.DoesNotContain(client.ListDirectory(Setting("SFTP_PATH")), file => file.Name.StartsWith(prefix));
+        }
+        Assert.Equal(Today.AddDays(-2).Day.ToString(), Rows("SELECT LastSentDay FROM UX_BrareTorConf").Single()[0]);
     }
 
     [Fact]
