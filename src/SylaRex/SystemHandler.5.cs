@@ -75,8 +75,8 @@ namespace SylaRex
 
         /// <summary>
         /// Exports log rows recorded since MyApp.LastSendLog to a CSV, uploads it over SFTP and
-        /// then stamps the send time. Returns false on the first failing step, and the stamp is
-        /// written only after a successful upload.
+        /// then stamps the time of its query. Returns false on the first failing step, and the
+        /// stamp is written only after a successful upload.
         /// </summary>
         private bool ExportLog()
         {
@@ -93,9 +93,14 @@ namespace SylaRex
                 "WHERE timestamp >= '" + ("" + MyApp.LastSendLog).Replace("'", "''") +
                 "' ORDER BY timestamp DESC";
 
-            // On failure the method stops before creating any folder or file.
+            // On failure the method stops before creating any folder or file. The database time
+            // is taken before the query, to become the new LastSendLog.
+            string sentUntil;
             try
             {
+                recordset = dataManager.Execute("SELECT CONVERT(varchar, CURRENT_TIMESTAMP, 120) AS sentUntil");
+                sentUntil = recordset.Fields["sentUntil"].Value.ToString();
+                recordset.Close();
                 recordset = dataManager.Execute(sql);
             }
             catch (Exception err)
@@ -189,9 +194,10 @@ namespace SylaRex
                 }
             }
 
-            // The database clock sets the new LastSendLog, so the next export starts from the
-            // server's time rather than this machine's.
-            sql = "UPDATE dbo.UX_BrareTorConf SET LastSendLog = CURRENT_TIMESTAMP WHERE confID = 1;";
+            // The database time taken before the query sets the new LastSendLog, so the next export
+            // starts from the server's time rather than this machine's, and holds the rows logged
+            // while this file was written and uploaded.
+            sql = "UPDATE dbo.UX_BrareTorConf SET LastSendLog = '" + sentUntil + "' WHERE confID = 1;";
             try
             {
                 recordset = dataManager.Execute(sql);

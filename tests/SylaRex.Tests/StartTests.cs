@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Mono.Data.Sqlite;
 using Renci.SshNet;
 using S50cBL22;
@@ -161,6 +162,31 @@ public sealed class StartTests : IDisposable
         DateTime[] times = lines.Skip(1).Select(line => DateTime.Parse(line.Split(';')[0], CultureInfo.CurrentCulture)).ToArray();
         Assert.Equal(times.OrderByDescending(time => time), times);
         Assert.True(string.CompareOrdinal(Rows("SELECT LastSendLog FROM UX_BrareTorConf").Single()[0], before.ToString(Stamp)) >= 0);
+    }
+
+    [Fact]
+    public void RowsLoggedWhileTheLogIsWrittenAndUploadedStayForTheNextLogFile()
+    {
+        Prepare(Today.AddDays(-1));
+        Execute("WITH RECURSIVE n(x) AS (SELECT 1 UNION ALL SELECT x + 1 FROM n WHERE x < 100000) INSERT INTO UX_BrareTorLog SELECT @p0, 'x', 'x', hex(randomblob(100)) FROM n", DateTime.Now.AddHours(-1).ToString(Stamp));
+        bool running = true;
+        var other = new Thread(() =>
+        {
+            for (int i = 0; Volatile.Read(ref running); i++)
+            {
+                Execute("INSERT INTO UX_BrareTorLog VALUES (datetime('now', 'localtime'), 'other', 'x', @p0)", "other " + i);
+                Thread.Sleep(50);
+            }
+        });
+        other.Start();
+        Start();
+        Volatile.Write(ref running, false);
+        other.Join();
+
+        string file = Directory.GetFiles(Path.Combine(Documents, "BrareTorStatistics"), prefix + "LOJA1_log_*.csv").Single();
+        var sent = new HashSet<string>(File.ReadLines(file).Select(line => line.Substring(line.LastIndexOf(';') + 1)));
+        string lastSendLog = Rows("SELECT LastSendLog FROM UX_BrareTorConf").Single()[0];
+        Assert.All(Rows("SELECT event, timestamp FROM UX_BrareTorLog WHERE appName = 'other'"), row => Assert.True(sent.Contains(row[0]) || string.CompareOrdinal(row[1], lastSendLog) >= 0, row[0] + " at " + row[1]));
     }
 
     [Fact]
