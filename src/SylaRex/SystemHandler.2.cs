@@ -26,7 +26,7 @@ namespace SylaRex
         {
             var firstDayOfMonth = new DateTime(int.Parse(exportYear.ToString()), int.Parse(exportMonth.ToString()), 1);
             // For a month of February 2024 this gives 2024-02-29, so the query window runs from
-            // the 1st at 00:00:00 to the last day at 23:59:59.
+            // the 1st at 00:00:00 up to the day after the last day at 00:00:00.
             var lastDayOfMonth = firstDayOfMonth.AddMonths(1).AddDays(-1);
 
             // Query the SQL Server (Pastry) database for the monthly sales report
@@ -49,8 +49,8 @@ namespace SylaRex
                 "WHERE Documents.UpdateSalesReport = 1 " +
                 "AND SaleTransactionDetails.ItemType = 0 " +
                 "AND SaleTransactionDetails.CreateDate >= '" + firstDayOfMonth.ToString("yyyy-MM-dd") +
-                " 00:00:00' AND SaleTransactionDetails.CreateDate <= '" + lastDayOfMonth.ToString("yyyy-MM-dd") +
-                " 23:59:59' " +
+                " 00:00:00' AND SaleTransactionDetails.CreateDate < '" + lastDayOfMonth.AddDays(1).ToString("yyyy-MM-dd") +
+                " 00:00:00' " +
                 "GROUP BY SaleTransactionDetails.ItemID, Item.BarCode, CAST(SaleTransactionDetails.Description AS NVARCHAR(256)), SaleTransactionDetails.UnitOfSaleID, Item.PhysicalQty " +
                 "ORDER BY SaleTransactionDetails.ItemID ASC";
             Recordset monthlySalesReportRecordSet;
@@ -122,12 +122,12 @@ namespace SylaRex
                 // file.
                 cleanDescription = Regex.Replace(cleanDescription, @"[\r\n]+", " ");
                 cleanItemID = monthlySalesReportRecordSet.Fields["ItemID"].Value.ToString();
-                // Semicolons in ItemID and Description are turned into commas because ';' is the
-                // field separator; the other fields are written as they come.
+                // Semicolons in ItemID, BarCode and Description are turned into commas because ';'
+                // is the field separator; the other fields are written as they come.
                 CSVWriter.WriteLine(exportYear.ToString() + ";" + exportMonth.ToString() + ";" + MyApp.CustomerID + ";"
                     + monthlySalesReportRecordSet.Fields["TicketCounter"].Value.ToString() + ";"
                     + cleanItemID.Replace(";", ",") + ";"
-                    + monthlySalesReportRecordSet.Fields["BarCode"].Value.ToString() + ";"
+                    + monthlySalesReportRecordSet.Fields["BarCode"].Value.ToString().Replace(";", ",") + ";"
                     + cleanDescription.Replace(";", ",") + ";"
                     + monthlySalesReportRecordSet.Fields["Quantity"].Value.ToString() + ";"
                     + monthlySalesReportRecordSet.Fields["TotalTaxIncludedAmount"].Value.ToString() + ";"

@@ -91,9 +91,10 @@ namespace SylaRex
         barCode = Regex.Replace(barCode, "[\\r\\n]+", " ");
         itemId = recordset.Fields["ItemID"].Value.ToString();
         familyPath = recordset.Fields["FamilyPath"].Value.ToString();
-        // The semicolon is the delimiter, so it is swapped for a comma in ItemID and Description;
-        // the date is re-emitted as "yyyy-MM-dd HH:mm:ss" whatever the regional format.
-        streamWriter.WriteLine(MyApp.CustomerID + ";" + itemId.Replace(";", ",") + ";" + barCode + ";" + description.Replace(";", ",") + ";" + recordset.Fields["StockQty"].Value.ToString() + ";" + recordset.Fields["UnitOfSaleID"].Value.ToString() + ";" + DateTime.Parse(recordset.Fields["StockDate"].Value.ToString()).ToString("yyyy-MM-dd HH:mm:ss") + ";" + familyPath);
+        // The semicolon is the delimiter, so it is swapped for a comma in ItemID, BarCode,
+        // Description and the family path; the date is re-emitted as "yyyy-MM-dd HH:mm:ss"
+        // whatever the regional format.
+        streamWriter.WriteLine(MyApp.CustomerID + ";" + itemId.Replace(";", ",") + ";" + barCode.Replace(";", ",") + ";" + description.Replace(";", ",") + ";" + recordset.Fields["StockQty"].Value.ToString() + ";" + recordset.Fields["UnitOfSaleID"].Value.ToString() + ";" + DateTime.Parse(recordset.Fields["StockDate"].Value.ToString()).ToString("yyyy-MM-dd HH:mm:ss") + ";" + familyPath.Replace(";", ","));
         recordset.MoveNext();
       }
       // The writer must be closed before the file is reopened for upload, otherwise the read fails

@@ -23,6 +23,7 @@ namespace SylaRex
             o = 0;
             n = -1;
             rec = prov.Execute(sqlConf, ref o, ref n);
+            rec.Close();
 
             // Creates the settings table with its single row, ConfID 1, only when the table is
             // absent. Later reads and writes all target confID = 1, so that row must exist. On
@@ -262,13 +263,15 @@ namespace SylaRex
             n = 0;
             o = -1;
             rec = prov.Execute(sqlConfGet, ref n, ref o);
+            rec.Close();
 
-            // Every value is written as a quoted string with quotes doubled. The numeric LastSent
-            // columns are left to SQL Server to convert, so they must hold numeric text.
-            // NextUpdateCheck and LastSendLog are not written here.
+            // Every value is written as a quoted string with quotes doubled, except an unset send
+            // time, which stays NULL. The numeric LastSent columns are left to SQL Server to
+            // convert, so they must hold numeric text. NextUpdateCheck and LastSendLog are not
+            // written here.
             string sqlConfUpdate = "UPDATE dbo.UX_BrareTorConf SET " +
-                "LastSendSuccess = '" + EscapeSqlLiteral(MyApp.LastSendSuccess) + "', " +
-                "LastSendTry = '" + EscapeSqlLiteral(MyApp.LastSendTry) + "', " +
+                "LastSendSuccess = " + (MyApp.LastSendSuccess == "" ? "NULL" : "'" + EscapeSqlLiteral(MyApp.LastSendSuccess) + "'") + ", " +
+                "LastSendTry = " + (MyApp.LastSendTry == "" ? "NULL" : "'" + EscapeSqlLiteral(MyApp.LastSendTry) + "'") + ", " +
                 "SFTPUser = '" + EscapeSqlLiteral(MyApp.SFTPUser) + "', " +
                 "SFTPPass = '" + EscapeSqlLiteral(MyApp.SFTPPass) + "', " +
                 "CustomerID = '" + EscapeSqlLiteral(MyApp.CustomerID) + "', " +
