@@ -19,8 +19,8 @@ namespace SylaRex.Tests;
 
 /// <summary>
 /// Each test starts the add-on as the host does, on a company database file of its own, with the
-/// SFTP server that the settings SFTP_HOST, SFTP_PORT, SFTP_USER, SFTP_PASS, SFTP_PATH and SFTP_HOSTKEY
-/// name and an update server on 127.0.0.1 that serves the add-on's own version.
+/// SFTP server that the settings SFTP_HOST, SFTP_PORT, SFTP_USER, SFTP_PASS, SFTP_PATH and
+/// SFTP_HOSTKEY name and an update server on 127.0.0.1 that serves the add-on's own version.
 /// </summary>
 public sealed class StartTests : IDisposable
 {
