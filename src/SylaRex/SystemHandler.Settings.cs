@@ -18,11 +18,11 @@ namespace SylaRex
             Recordset rec;
             // get DB version to confirm we deal the correct structure
             string sqlConf = "SELECT DBVersion from ConfDBVersion";
-            int o, n;
+            int recordsAffected, options;
 
-            o = 0;
-            n = -1;
-            rec = prov.Execute(sqlConf, ref o, ref n);
+            recordsAffected = 0;
+            options = -1;
+            rec = prov.Execute(sqlConf, ref recordsAffected, ref options);
             rec.Close();
 
             // Creates the settings table with its single row, ConfID 1, only when the table is
@@ -44,9 +44,9 @@ namespace SylaRex
                 "END;";
             try
             {
-                n = 0;
-                o = -1;
-                rec = prov.Execute(sqlConfUpdate, ref n, ref o);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConfUpdate, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -63,9 +63,9 @@ namespace SylaRex
                 "END;";
             try
             {
-                o = 0;
-                n = -1;
-                rec = prov.Execute(sqlConfPeriodo, ref o, ref n);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConfPeriodo, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -80,9 +80,9 @@ namespace SylaRex
                 "END;";
             try
             {
-                n = 0;
-                o = -1;
-                rec = prov.Execute(sqlConfAddUpdate, ref n, ref o);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConfAddUpdate, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -97,9 +97,9 @@ namespace SylaRex
                 "END;";
             try
             {
-                o = 0;
-                n = -1;
-                rec = prov.Execute(sqlConflastSendLog, ref o, ref n);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConflastSendLog, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -117,9 +117,9 @@ namespace SylaRex
                 "END;";
             try
             {
-                n = 0;
-                o = -1;
-                rec = prov.Execute(sqlConfLogAcoes, ref n, ref o);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConfLogAcoes, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -131,9 +131,9 @@ namespace SylaRex
             string sqlgetConfggsa = "UPDATE ConfGeneric SET SettingValue = STUFF(CONVERT(nvarchar(max), SettingValue), CHARINDEX('<Extensibility ExtendedApplicationName=\"LanmelorSync\" ExtendedExecutionFlags=\"', CONVERT(nvarchar(max), SettingValue)), LEN('<Extensibility ExtendedApplicationName=\"LanmelorSync\" ExtendedExecutionFlags=\"3\" ExtendedAssemblyClass=\"LanmelorSync\"/>'), '') WHERE SettingValue LIKE '%<Extensibility ExtendedApplicationName=\"LanmelorSync\" ExtendedExecutionFlags=\"[0-9]\" ExtendedAssemblyClass=\"LanmelorSync\"/>%';";
             try
             {
-                o = 0;
-                n = -1;
-                rec = prov.Execute(sqlgetConfggsa, ref o, ref n);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlgetConfggsa, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -146,9 +146,9 @@ namespace SylaRex
 
             try
             {
-                n = 0;
-                o = -1;
-                rec = prov.Execute(sqlUpdatefoboil, ref n, ref o);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlUpdatefoboil, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -166,9 +166,9 @@ namespace SylaRex
             string sqlDeleteOldLogEvents = "DELETE FROM dbo.UX_BrareTorLog WHERE timestamp <= DATEADD(DAY,-90,CURRENT_TIMESTAMP);";
             try
             {
-                o = 0;
-                n = -1;
-                rec = prov.Execute(sqlDeleteOldLogEvents, ref o, ref n);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlDeleteOldLogEvents, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -182,9 +182,9 @@ namespace SylaRex
 
             try
             {
-                n = 0;
-                o = -1;
-                rec = prov.Execute(sqlConfGet, ref n, ref o);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConfGet, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
@@ -197,8 +197,8 @@ namespace SylaRex
             // Worked example: if today is 2024-05-15, this is 2024-05-01. Two months earlier is
             // 2024-03-01, and two years before that is 2022-03-01. So a missing period defaults to
             // year "2022" and month "03".
-            DateTime LastMonth = new DateTime(LocalDateTime.Year, LocalDateTime.Month, 1);
-            DateTime PreviousMonth = LastMonth.AddMonths(-2);
+            DateTime ThisMonth = new DateTime(LocalDateTime.Year, LocalDateTime.Month, 1);
+            DateTime PreviousMonth = ThisMonth.AddMonths(-2);
             DateTime PreviousYear = PreviousMonth.AddYears(-2);
 
             // Only the confID = 1 row is expected. If none is returned, the MyApp values are left
@@ -257,12 +257,12 @@ namespace SylaRex
             DataProvider prov = APIEngine.DataManager.MainProvider;
             Recordset rec;
             // get DB version to confirm we deal the correct structure
-            string sqlConfGet = "SELECT DBVersion from ConfDBVersion";
-            int o, n;
+            string sqlConf = "SELECT DBVersion from ConfDBVersion";
+            int recordsAffected, options;
 
-            n = 0;
-            o = -1;
-            rec = prov.Execute(sqlConfGet, ref n, ref o);
+            recordsAffected = 0;
+            options = -1;
+            rec = prov.Execute(sqlConf, ref recordsAffected, ref options);
             rec.Close();
 
             // Every value is written as a quoted string with quotes doubled, except an unset send
@@ -281,9 +281,9 @@ namespace SylaRex
                 "WHERE confID = 1;";
             try
             {
-                n = 0;
-                o = -1;
-                rec = prov.Execute(sqlConfUpdate, ref n, ref o);
+                recordsAffected = 0;
+                options = -1;
+                rec = prov.Execute(sqlConfUpdate, ref recordsAffected, ref options);
             }
             catch (Exception e)
             {
