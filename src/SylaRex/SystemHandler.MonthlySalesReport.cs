@@ -24,7 +24,7 @@ namespace SylaRex
             int exportYear
         )
         {
-            var firstDayOfMonth = new DateTime(int.Parse(exportYear.ToString()), int.Parse(exportMonth.ToString()), 1);
+            var firstDayOfMonth = new DateTime(exportYear, exportMonth, 1);
             // For a month of February 2024 this gives 2024-02-29, so the query window runs from
             // the 1st at 00:00:00 up to the day after the last day at 00:00:00.
             var lastDayOfMonth = firstDayOfMonth.AddMonths(1).AddDays(-1);

@@ -18,13 +18,13 @@ namespace SylaRex
     {
       // Throws ArgumentOutOfRangeException for an impossible date such as 31/2, before anything is
       // queried or written.
-      DateTime exportDate = new DateTime(int.Parse(exportYear.ToString()), int.Parse(exportMonth.ToString()), int.Parse(exportDay.ToString()));
+      DateTime exportDate = new DateTime(exportYear, exportMonth, exportDay);
 
       S50cData22.DataProvider dp = Sage50c.API.APIEngine.DataManager.MainProvider;
-      int version1Struct = 0;
-      int version1Options = -1;
-      string version1Querysource = "SELECT DBVersion from ConfDBVersion";
-      dynamic version1 = dp.Execute(version1Querysource, ref version1Struct, ref version1Options);
+      int recordsAffected = 0;
+      int options = -1;
+      string versionQuery = "SELECT DBVersion from ConfDBVersion";
+      dynamic version = dp.Execute(versionQuery, ref recordsAffected, ref options);
 
       // Documents with sign '-' subtract quantity and amount, so returns net against sales; an
       // item sold 3 and returned 1 exports Quantity 2. The customer ID is embedded with quotes
@@ -34,9 +34,9 @@ namespace SylaRex
       dynamic resultado = null;
       try
       {
-        int struct2 = 0;
-        int options2 = -1;
-        resultado = dp.Execute(querysource, ref struct2, ref options2);
+        recordsAffected = 0;
+        options = -1;
+        resultado = dp.Execute(querysource, ref recordsAffected, ref options);
       }
       catch (Exception ex)
       {
@@ -85,8 +85,8 @@ namespace SylaRex
       // Dados
       string itemDescription = "";
       string itemBarCode = "";
-      string itemQuantity = "";
-      string itemItemFamily = "";
+      string itemID = "";
+      string itemFamily = "";
       // An empty result still leaves a file with only the header, which is then uploaded.
       while (!resultado.EOF)
       {
@@ -96,14 +96,12 @@ namespace SylaRex
         itemDescription = Regex.Replace(itemDescription, @"[\r\n]+", " "); //Remoção de quebras de linha
         itemBarCode = resultado.Fields["BarCode"].Value.ToString();
         itemBarCode = Regex.Replace(itemBarCode, @"[\r\n]+", " "); //Remoção de quebras de linha
-        // Despite its name, this holds the ItemID column, which goes out in the ItemID field of
-        // each line.
-        itemQuantity = resultado.Fields["ItemID"].Value.ToString();
-        itemItemFamily = resultado.Fields["FamilyPath"].Value.ToString();
-        itemItemFamily = Regex.Replace(itemItemFamily, @"[\r\n]+", " "); //Remoção de quebras de linha
+        itemID = resultado.Fields["ItemID"].Value.ToString();
+        itemFamily = resultado.Fields["FamilyPath"].Value.ToString();
+        itemFamily = Regex.Replace(itemFamily, @"[\r\n]+", " "); //Remoção de quebras de linha
         // Fields are joined with ';' and no quoting, so ItemID, barcode, description and family
         // path have ';' swapped for ','. StockDate is reparsed and rewritten as yyyy-MM-dd HH:mm:ss.
-        ficheiroTexto.WriteLine(exportYear.ToString() + ";" + exportMonth.ToString() + ";" + exportDay.ToString() + ";" + MyApp.CustomerID + ";" + resultado.Fields["TicketCounter"].Value.ToString() + ";" + itemQuantity.Replace(";",",") + ";" + itemBarCode.Replace(";", ",") + ";" + itemDescription.Replace(";", ",") + ";" + resultado.Fields["Quantity"].Value.ToString() + ";" + resultado.Fields["TotalTaxIncludedAmount"].Value.ToString() + ";" + resultado.Fields["UnitOfSaleID"].Value.ToString() + ";" + itemItemFamily.Replace(";", ",") + ";" + resultado.Fields["StockQty"].Value.ToString() + ";" + DateTime.Parse(resultado.Fields["StockDate"].Value.ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
+        ficheiroTexto.WriteLine(exportYear.ToString() + ";" + exportMonth.ToString() + ";" + exportDay.ToString() + ";" + MyApp.CustomerID + ";" + resultado.Fields["TicketCounter"].Value.ToString() + ";" + itemID.Replace(";",",") + ";" + itemBarCode.Replace(";", ",") + ";" + itemDescription.Replace(";", ",") + ";" + resultado.Fields["Quantity"].Value.ToString() + ";" + resultado.Fields["TotalTaxIncludedAmount"].Value.ToString() + ";" + resultado.Fields["UnitOfSaleID"].Value.ToString() + ";" + itemFamily.Replace(";", ",") + ";" + resultado.Fields["StockQty"].Value.ToString() + ";" + DateTime.Parse(resultado.Fields["StockDate"].Value.ToString()).ToString("yyyy-MM-dd HH:mm:ss"));
         resultado.MoveNext();
       }
       // The writer must be closed before the upload opens the file again, or buffered lines would
