@@ -5,7 +5,6 @@ using System.Net;
 using System.Reflection;
 using System.Security.Principal;
 using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 
 namespace SylaRex
 {
@@ -137,14 +136,14 @@ namespace SylaRex
 			int recordsAffected = 0;
 			int options = -1;
 			ADODB.Recordset recordset = mainProvider.Execute("SELECT DBVersion from ConfDBVersion", ref recordsAffected, ref options);
-			string text = current_event.Replace("'", "\"");
+			string eventText = current_event.Replace("'", "\"");
 			string userName = WindowsIdentity.GetCurrent().Name.Replace("'", "''");
-			string sQL = "INSERT INTO dbo.UX_BrareTorLog (timestamp, appName, userName, event) VALUES(CURRENT_TIMESTAMP, 'Sage 50C" + ((using_frontoffice == true) ? " (front-office)" : "") + "', '" + userName + "', '" + text + "');";
+			string sql = "INSERT INTO dbo.UX_BrareTorLog (timestamp, appName, userName, event) VALUES(CURRENT_TIMESTAMP, 'Sage 50C" + ((using_frontoffice == true) ? " (front-office)" : "") + "', '" + userName + "', '" + eventText + "');";
 			try
 			{
 				recordsAffected = 0;
 				options = -1;
-				recordset = mainProvider.Execute(sQL, ref recordsAffected, ref options);
+				recordset = mainProvider.Execute(sql, ref recordsAffected, ref options);
 			}
 			catch (Exception ex)
 			{
@@ -168,43 +167,43 @@ namespace SylaRex
 				return;
 			}
 			Assembly assembly = Assembly.Load(assemblyName);
-			string text = IniFileReader.ReadValue(assemblyName, "version", UpdateServer + "update.info", "0000.00.00");
-			string text2 = assembly.GetName().Version.Major.ToString("D4") + "." + assembly.GetName().Version.Minor.ToString("D2") + "." + assembly.GetName().Version.Build.ToString("D2");
-			if (string.Compare(text, text2) > 0)
+			string availableVersion = IniFileReader.ReadValue(assemblyName, "version", UpdateServer + "update.info", "0000.00.00");
+			string currentVersion = assembly.GetName().Version.Major.ToString("D4") + "." + assembly.GetName().Version.Minor.ToString("D2") + "." + assembly.GetName().Version.Build.ToString("D2");
+			if (string.Compare(availableVersion, currentVersion) > 0)
 			{
-				MsgBoxResult answer = Interaction.MsgBox("Está disponível uma nova versão do add-on " + assemblyName + ".\n\nVersão actual: " + text2 + "\nNova versão: " + text + "\n\nEsta actualização é necessária para que continue a usá-lo. Pretende instalar agora?\n\nDurante a instalação o Sage terá de ser encerrado durante alguns minutos.\nCaso decida não actualizar agora, esta mensagem voltará a surgir dentro de alguns dias.\n\nEm caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.YesNoCancel | MsgBoxStyle.Information, assemblyName);
+				MsgBoxResult answer = Interaction.MsgBox("Está disponível uma nova versão do add-on " + assemblyName + ".\n\nVersão actual: " + currentVersion + "\nNova versão: " + availableVersion + "\n\nEsta actualização é necessária para que continue a usá-lo. Pretende instalar agora?\n\nDurante a instalação o Sage terá de ser encerrado durante alguns minutos.\nCaso decida não actualizar agora, esta mensagem voltará a surgir dentro de alguns dias.\n\nEm caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.YesNoCancel | MsgBoxStyle.Information, assemblyName);
 				if (answer == MsgBoxResult.Cancel)
 				{
-					WriteEventToLog("Nova versão (" + text + ") disponível. Instalação cancelada.");
+					WriteEventToLog("Nova versão (" + availableVersion + ") disponível. Instalação cancelada.");
 					return;
 				}
 				if (answer == MsgBoxResult.Yes)
 				{
-					WriteEventToLog("Nova versão (" + text + ") disponível. Instalação aceite.");
-					string text3 = IniFileReader.ReadValue(assemblyName, "setup", UpdateServer + "update.info", "");
-					if (text3 == "")
+					WriteEventToLog("Nova versão (" + availableVersion + ") disponível. Instalação aceite.");
+					string setupFile = IniFileReader.ReadValue(assemblyName, "setup", UpdateServer + "update.info", "");
+					if (setupFile == "")
 					{
 						Interaction.MsgBox("Ocorreu um erro ao obter o nome do ficheiro a descarregar. Por favor tente novamente mais tarde.\n\nSe o problema persistir ou em caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.Critical, assemblyName);
 						WriteEventToLog("Ocorreu um erro ao obter o nome do ficheiro da actualização. Processo abortado.");
 						return;
 					}
-					Interaction.MsgBox("Vai ser feito download da nova versão " + text + " do add-on " + assemblyName + ".\n\nQuando o instalador abrir deverá seguir as instruções no ecrã. Será necessário encerrar o Sage 50C para continuar o processo. Após concluir a instalação poderá voltar a trabalhar normalmente.\n\nEm caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.Information, assemblyName);
-					string text4 = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Downloads\\";
-					if ((!Directory.Exists(text4)))
+					Interaction.MsgBox("Vai ser feito download da nova versão " + availableVersion + " do add-on " + assemblyName + ".\n\nQuando o instalador abrir deverá seguir as instruções no ecrã. Será necessário encerrar o Sage 50C para continuar o processo. Após concluir a instalação poderá voltar a trabalhar normalmente.\n\nEm caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.Information, assemblyName);
+					string downloadFolder = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Downloads\\";
+					if (!Directory.Exists(downloadFolder))
 					{
 						try
 						{
-							Directory.CreateDirectory(text4);
-							WriteEventToLog("Foi criada a pasta " + text4 + ".");
+							Directory.CreateDirectory(downloadFolder);
+							WriteEventToLog("Foi criada a pasta " + downloadFolder + ".");
 						}
 						catch (Exception ex)
 						{
-							Interaction.MsgBox("Não foi possível criar a pasta " + text4 + ": " + ex.Message + "\n\nPor favor confirme se tem permissões de administrador para realizar esta tarefa.", MsgBoxStyle.Critical, assemblyName);
-							WriteEventToLog("Não foi possível criar a pasta " + text4 + ": " + ex.Message);
+							Interaction.MsgBox("Não foi possível criar a pasta " + downloadFolder + ": " + ex.Message + "\n\nPor favor confirme se tem permissões de administrador para realizar esta tarefa.", MsgBoxStyle.Critical, assemblyName);
+							WriteEventToLog("Não foi possível criar a pasta " + downloadFolder + ": " + ex.Message);
 							return;
 						}
 					}
-					if (!IsInsideFolder(text4, text3))
+					if (!IsInsideFolder(downloadFolder, setupFile))
 					{
 						Interaction.MsgBox("Ocorreu um erro ao obter o nome do ficheiro a descarregar. Por favor tente novamente mais tarde.\n\nSe o problema persistir ou em caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.Critical, assemblyName);
 						WriteEventToLog("Ocorreu um erro ao obter o nome do ficheiro da actualização. Processo abortado.");
@@ -214,37 +213,37 @@ namespace SylaRex
 					{
 						using (WebClient webClient = new WebClient())
 						{
-							webClient.DownloadFile(UpdateServer + text3, text4 + text3);
+							webClient.DownloadFile(UpdateServer + setupFile, downloadFolder + setupFile);
 						}
 						ProcessStartInfo processStartInfo = new ProcessStartInfo();
-						processStartInfo.FileName = text4 + text3;
-						WriteEventToLog("A instalar actualização a partir de  " + text4 + text3 + ".");
+						processStartInfo.FileName = downloadFolder + setupFile;
+						WriteEventToLog("A instalar actualização a partir de  " + downloadFolder + setupFile + ".");
 						Process.Start(processStartInfo);
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Interaction.MsgBox("Ocorreu um erro ao descarregar e correr a nova actualização (" + UpdateServer + text3 + "):\n\n" + ex2.Message + "\n" + ex2.StackTrace + "\n\nPor favor tente novamente mais tarde.\n\nSe o problema persistir ou em caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.Critical, assemblyName);
-						WriteEventToLog("Ocorreu um erro ao descarregar e correr a actualização (" + ex2.Message + "). Processo abortado.");
+						Interaction.MsgBox("Ocorreu um erro ao descarregar e correr a nova actualização (" + UpdateServer + setupFile + "):\n\n" + ex.Message + "\n" + ex.StackTrace + "\n\nPor favor tente novamente mais tarde.\n\nSe o problema persistir ou em caso de dúvida, contacte-nos através do 800 000 000 (2f a 6f das 9h às 19h) ou em www.vendor.example.", MsgBoxStyle.Critical, assemblyName);
+						WriteEventToLog("Ocorreu um erro ao descarregar e correr a actualização (" + ex.Message + "). Processo abortado.");
 					}
 					return;
 				}
 				if (answer == MsgBoxResult.No)
 				{
-					WriteEventToLog("Nova versão (" + text + ") disponível. Instalação adiada " + Conversions.ToString(DaysToPostponeUpdate) + " dias.");
+					WriteEventToLog("Nova versão (" + availableVersion + ") disponível. Instalação adiada " + DaysToPostponeUpdate.ToString() + " dias.");
 					S50cData22.DataProvider mainProvider = Sage50c.API.APIEngine.DataManager.MainProvider;
 					int recordsAffected = 0;
 					int options = -1;
 					mainProvider.Execute("SELECT DBVersion from ConfDBVersion", ref recordsAffected, ref options);
-					string sQL = "UPDATE dbo.UX_BrareTorConf SET NextUpdateCheck = DATEADD(DAY, " + Conversions.ToString(DaysToPostponeUpdate) + ", CURRENT_TIMESTAMP) WHERE confID = 1;";
+					string sql = "UPDATE dbo.UX_BrareTorConf SET NextUpdateCheck = DATEADD(DAY, " + DaysToPostponeUpdate.ToString() + ", CURRENT_TIMESTAMP) WHERE confID = 1;";
 					try
 					{
 						recordsAffected = 0;
 						options = -1;
-						mainProvider.Execute(sQL, ref recordsAffected, ref options);
+						mainProvider.Execute(sql, ref recordsAffected, ref options);
 					}
-					catch (Exception ex3)
+					catch (Exception ex)
 					{
-						Interaction.MsgBox(ex3.Message, MsgBoxStyle.OkOnly, assemblyName);
+						Interaction.MsgBox(ex.Message, MsgBoxStyle.OkOnly, assemblyName);
 					}
 				}
 			}
@@ -312,10 +311,7 @@ namespace SylaRex
 			DateTime now = DateTime.Now;
 			foreach (string path in files)
 			{
-				DateTime lastWriteTime = File.GetLastWriteTime(path);
-				TimeSpan timeSpan = now - lastWriteTime;
-				int num = (int)timeSpan.TotalDays;
-				if (num > days)
+				if ((int)(now - File.GetLastWriteTime(path)).TotalDays > days)
 				{
 					File.Delete(path);
 				}
