@@ -80,9 +80,9 @@ namespace SylaRex
         /// </summary>
         private bool ExportLog()
         {
-            var dataManager = APIEngine.DataManager.MainProvider;
+            var mainProvider = APIEngine.DataManager.MainProvider;
 
-            var recordset = dataManager.Execute("SELECT DBVersion from ConfDBVersion");
+            var recordset = mainProvider.Execute("SELECT DBVersion from ConfDBVersion");
 
             // The '>=' on LastSendLog keeps rows whose timestamp equals the previous send, so
             // those rows can appear in two consecutive files. Single quotes are doubled so the
@@ -98,10 +98,10 @@ namespace SylaRex
             string sentUntil;
             try
             {
-                recordset = dataManager.Execute("SELECT CONVERT(varchar, CURRENT_TIMESTAMP, 120) AS sentUntil");
+                recordset = mainProvider.Execute("SELECT CONVERT(varchar, CURRENT_TIMESTAMP, 120) AS sentUntil");
                 sentUntil = recordset.Fields["sentUntil"].Value.ToString();
                 recordset.Close();
-                recordset = dataManager.Execute(sql);
+                recordset = mainProvider.Execute(sql);
             }
             catch (Exception err)
             {
@@ -146,23 +146,23 @@ namespace SylaRex
 
             swTextFile.WriteLine("timestamp;appName;userName;event");
 
-            string t = "";
-            string s = "";
-            string u = "";
-            string e = "";
+            string timestamp = "";
+            string appName = "";
+            string userName = "";
+            string eventText = "";
 
             // The query orders rows newest first, so the CSV follows that order.
             while (!recordset.EOF)
             {
-                t = recordset.Fields["timestamp"].Value.ToString();
-                s = recordset.Fields["appName"].Value.ToString();
-                u = recordset.Fields["userName"].Value.ToString();
-                e = recordset.Fields["event"].Value.ToString();
+                timestamp = recordset.Fields["timestamp"].Value.ToString();
+                appName = recordset.Fields["appName"].Value.ToString();
+                userName = recordset.Fields["userName"].Value.ToString();
+                eventText = recordset.Fields["event"].Value.ToString();
 
                 // Quebras de linha são substituídas por espaços, pois no ficheiro do MSTR são separadores de conjuntos de campos 
-                e = System.Text.RegularExpressions.Regex.Replace(e, @"[\r\n]+", " ");
+                eventText = System.Text.RegularExpressions.Regex.Replace(eventText, @"[\r\n]+", " ");
                 
-                swTextFile.WriteLine(t + ";" + s + ";" + u + ";" + e.Replace(";", ","));  // Convertem-se quaisquer ";" do evento para "," por forma a não haver duplicação de separadores no resultado do ficheiro
+                swTextFile.WriteLine(timestamp + ";" + appName + ";" + userName + ";" + eventText.Replace(";", ","));  // Convertem-se quaisquer ";" do evento para "," por forma a não haver duplicação de separadores no resultado do ficheiro
                 recordset.MoveNext();
             }
 
@@ -200,7 +200,7 @@ namespace SylaRex
             sql = "UPDATE dbo.UX_BrareTorConf SET LastSendLog = '" + sentUntil + "' WHERE confID = 1;";
             try
             {
-                recordset = dataManager.Execute(sql);
+                recordset = mainProvider.Execute(sql);
             }
             catch (Exception err)
             {
